@@ -109,11 +109,13 @@ namespace HtmlWriter2
                 else if (mail != null)
                 {
                     //We save all attach to temp folder
+                    if (!Directory.Exists(p_Params.TempStorageFolderPath))
+                        Directory.CreateDirectory(p_Params.TempStorageFolderPath);
                     SaveAttachToTempFolder((Mail)p_Params.objGenericMsgItem, p_Params.TempStorageFolderPath, ref AttchList, p_Params);
                     //Then Convert mail item to html file
                     GenerateHtmlFromMailObject(p_Params, out m_strTempPath);
-                    //This code executing only in case of converting mailobject
-                    if (p_Params.pdfPageDetails == null)
+                    //This code executing only in case of converting mailobject for other writers
+                    if (p_Params.pdfPageDetails == null && ExportType != "HTML")
                         SaveAllMailObjectAttachmentsToDest(p_Params, AttchList, SavedFilePath, p_diskFullInfo);
                 }
                 //To avoid conflict in eml attachment saving in OWS we should return
@@ -776,6 +778,8 @@ namespace HtmlWriter2
                         {
                             raiseEvent();
                         }
+                        rValue = false;
+                        break;
                     }
                     catch (Exception ex)
                     {
@@ -1519,8 +1523,9 @@ namespace HtmlWriter2
                                     AttachmentFileName = AttachmentFileName.Substring(0, 96) + strExt;
                                 }
 
-                                string fileName = string.Format(@"{0}\{1}",
-                                     p_Params.TempStorageFolderPath, AttachmentFileName);
+                                //the HTML export links the copies beside the page, other writers read the temp folder
+                                string fileName = string.Format(@"{0}\{1}", ExportType == "HTML"
+                                     ? RemoveInvalidCharsFromFileName(p_Params.DestinationFileNameWithoutExtension) : p_Params.TempStorageFolderPath, AttachmentFileName);
                                 if (p_Params.pdfPageDetails == null)
                                 {
                                     if (i == ((GenericMessageItem)objMail).Attachments.Count - 1)
@@ -1539,7 +1544,7 @@ namespace HtmlWriter2
                                 if (!string.IsNullOrEmpty(objAttachment.ContentID) &&
                                     objAttachment.ContentID.Length > 0 && emailContent != null)
                                 {
-                                    emailContent = emailContent.Replace("cid:" + objAttachment.ContentID, "'" + fileName + "'");
+                                    emailContent = emailContent.Replace("cid:" + objAttachment.ContentID, fileName);
                                 }
                                 else if (objAttachment.Hidden)
                                 {
