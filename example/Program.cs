@@ -20,12 +20,20 @@ namespace HtmlWriter2.Example
             }
             Mail mail = new Mail();
             mail.m_strEMLFilePath = Path.GetFullPath(args[0]);
-            if (mail.m_strEMLFilePath.EndsWith(".eml", StringComparison.OrdinalIgnoreCase))
+            string emlPath = mail.m_strEMLFilePath;
+            if (emlPath.EndsWith(".msg", StringComparison.OrdinalIgnoreCase))
             {
-                MimeMessage message = MimeMessage.Load(mail.m_strEMLFilePath);
+                emlPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".eml");
+                MsgKit.Converter.ConvertMsgToEml(mail.m_strEMLFilePath, emlPath);
+            }
+            if (emlPath.EndsWith(".eml", StringComparison.OrdinalIgnoreCase))
+            {
+                MimeMessage message = MimeMessage.Load(emlPath);
                 mail.SentOn = message.Date.LocalDateTime;
                 mail.SenderName = message.From.ToString();
             }
+            if (emlPath != mail.m_strEMLFilePath)
+                File.Delete(emlPath);
 
             CreateParams createParams = new CreateParams();
             createParams.objGenericMsgItem = mail;

@@ -16,7 +16,7 @@ namespace Chilkat
         }
 
         /// <summary>The plain-text body, else the HTML one.</summary>
-        public string Body => message.TextBody ?? message.HtmlBody;
+        public string Body => MailBee.LineBreaks.ToCrlf(message.TextBody ?? message.HtmlBody);
 
         /// <summary>The bare address of the index-th To recipient; null past the last.</summary>
         public string GetTo(int index) => Address(message.To, index);

@@ -12,6 +12,12 @@ namespace MailBee
     {
         public static string LicenseKey { get; set; }
     }
+
+    internal static class LineBreaks
+    {
+        /// <summary>The text with CRLF line breaks, as MIME has them; MimeKit gives the platform's newline.</summary>
+        internal static string ToCrlf(string text) => text?.Replace("\r\n", "\n").Replace("\n", "\r\n");
+    }
 }
 
 namespace MailBee.Outlook
@@ -51,7 +57,7 @@ namespace MailBee.Mime
 
         public string BodyHtmlText => message.HtmlBody ?? string.Empty;
 
-        public string BodyPlainText => message.TextBody ?? string.Empty;
+        public string BodyPlainText => LineBreaks.ToCrlf(message.TextBody ?? string.Empty);
 
         public string Subject => message.Subject ?? string.Empty;
 
@@ -126,7 +132,7 @@ namespace MailBee.Mime
     {
         internal TextBodyPart(string text)
         {
-            Text = text;
+            Text = LineBreaks.ToCrlf(text);
         }
 
         public string Text { get; }

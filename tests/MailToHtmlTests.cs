@@ -152,6 +152,17 @@ namespace HtmlWriter2.Tests
         }
 
         [Fact]
+        public void PlainTextEmlKeepsItsLineBreaks()
+        {
+            string eml = Path.Combine(root, "plain.eml");
+            File.WriteAllText(eml, "From: alice@example.com\r\nSubject: Plain\r\nContent-Type: text/plain\r\n\r\nJust text.\r\nSecond line.\r\n");
+
+            string page = ExportFile(eml, Path.Combine(root, "out"));
+
+            Assert.Contains("<html>Just text.<br>Second line.<br></html>", File.ReadAllText(page));
+        }
+
+        [Fact]
         public void MailItemBecomesPageWithOneCopyOfEachAttachment()
         {
             Mail mail = new Mail();
