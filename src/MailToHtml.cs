@@ -75,7 +75,8 @@ namespace HtmlWriter2
                 {
                     if (i == 0)
                     {
-                        temp = splitpath[i];
+                        //a share path (\\server\share) keeps its leading backslashes
+                        temp = p_Params.DestinationFolderPath.Substring(0, p_Params.DestinationFolderPath.IndexOf(splitpath[i])) + splitpath[i];
                     }
                     else
                     {
@@ -128,7 +129,7 @@ namespace HtmlWriter2
                 bMailObjectFlag = GetShortFilePathIfExceedsLongPath(p_Params.ShortFolderPath, ref SavedFilePath);
 
                 rValue = SaveAllAttachmentsToDestFolder(p_Params, AttchList, SavedFilePath, m_strTempPath, p_diskFullInfo);
-                rValue = CreateHtml(SavedFilePath, p_diskFullInfo, m_strTempPath);
+                rValue = CreateHtml(SavedFilePath, p_diskFullInfo, m_strTempPath) && rValue;
 
                 //Remove the folder created for Html generation
                 if (Directory.Exists(TempPath))
@@ -960,6 +961,8 @@ namespace HtmlWriter2
                             m_strDestAttchPath = GetNewFilePathIfFileAlreadyExists(m_strDestAttchPath);
 
                             p_attach.Save(m_strDestAttchPath, true);
+                            //the link names the file as saved, numbered or shortened
+                            string savedFileName = Path.GetFileName(m_strDestAttchPath);
                             //In the following code we are removing the drive from the path
                             sFinalPath2 = Path.GetDirectoryName(m_strDestAttchPath);
                             m_strDestAttchPath = sFinalPath2.Remove(0, (sFinalPath2.LastIndexOf("\\") + 1));
@@ -967,16 +970,16 @@ namespace HtmlWriter2
                             if (m_strDestAttchPath != "CDTPL")
                             {
                                 if (!string.IsNullOrEmpty(p_attach.Name))
-                                    p_AttachName = m_strDestAttchPath + @"\" + RemoveInvalidCharsFromFileName(p_attach.Name);
+                                    p_AttachName = m_strDestAttchPath + @"\" + savedFileName;
                                 else
-                                    p_AttachName = m_strDestAttchPath + @"\" + RemoveInvalidCharsFromFileName(p_attach.Filename);
+                                    p_AttachName = m_strDestAttchPath + @"\" + savedFileName;
                             }
                             else //When attach folder is created at the destination we must use the destination folder path.
                             {
                                 if (!string.IsNullOrEmpty(p_attach.Name))
-                                    p_AttachName = sFinalPath2 + @"\" + RemoveInvalidCharsFromFileName(p_attach.Name);
+                                    p_AttachName = sFinalPath2 + @"\" + savedFileName;
                                 else
-                                    p_AttachName = m_strDestAttchPath + @"\" + RemoveInvalidCharsFromFileName(p_attach.Filename);
+                                    p_AttachName = m_strDestAttchPath + @"\" + savedFileName;
                             }
                         }
                         rValue = true;
@@ -1301,6 +1304,8 @@ namespace HtmlWriter2
             {
                 Message.ObjLogger.Error("MailToHtml->saveAttchmentToDisk :: ", ex);
                 Message.ObjLogger.Error(" StackTrace:: " + ex.StackTrace);
+                //the caller lists only the attachments that were written
+                throw;
             }
             finally
             {
@@ -1548,7 +1553,7 @@ namespace HtmlWriter2
                                 }
                                 else if (objAttachment.Hidden)
                                 {
-                                    emailContent += string.Format("<hr><img src=\"{0}\">", "'" + fileName + "'");
+                                    emailContent += string.Format("<hr><img src=\"{0}\">", fileName);
                                 }
 
                             }
@@ -1583,13 +1588,12 @@ namespace HtmlWriter2
                         Directory.CreateDirectory(p_Params.TempStorageFolderPath);
                     }
                     htmlFileName = p_Params.TempStorageFolderPath + @"\Sys_Html.html";
-                    System.IO.FileStream fs = new System.IO.FileStream
-                        (htmlFileName, System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.None);
-                    byte[] info = new UTF8Encoding(true).GetBytes(emailContent);
-                    fs.Write(info, 0, info.Length);
-                    fs.Close();
-                    fs.Dispose();
-                    fs = null;
+                    using (System.IO.FileStream fs = new System.IO.FileStream
+                        (htmlFileName, System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.None))
+                    {
+                        byte[] info = new UTF8Encoding(true).GetBytes(emailContent);
+                        fs.Write(info, 0, info.Length);
+                    }
                 }
                 else//THis is application only in RCM code.
                 {
@@ -1718,7 +1722,7 @@ namespace HtmlWriter2
                     To = To + " " + email.GetTo(iter);
                     iter++;
                 }
-                To = To.Replace(";", ", ");
+                To = _FormatHtmlTag(To.Replace(";", ", "));
                 iter = 0;
                 string Cc = string.Empty;
                 while ((email.GetCC(iter) != null))
@@ -1727,7 +1731,7 @@ namespace HtmlWriter2
                     Cc = Cc + " " + email.GetCC(iter);
                     iter++;
                 }
-                Cc = Cc.Replace(";", ", ");
+                Cc = _FormatHtmlTag(Cc.Replace(";", ", "));
                 iter = 0;
 
                 string Bcc1 = string.Empty;
@@ -1737,7 +1741,7 @@ namespace HtmlWriter2
                     Bcc1 = Bcc1 + " " + email.GetBcc(iter);
                     iter++;
                 }
-                Bcc1 = Bcc1.Replace(";", ", ");
+                Bcc1 = _FormatHtmlTag(Bcc1.Replace(";", ", "));
 
                 string MsgBody = email.Body;
                 if (string.IsNullOrEmpty(MsgBody) && string.IsNullOrEmpty(objMailMessage.BodyHtmlText))
@@ -2009,15 +2013,16 @@ namespace HtmlWriter2
                             }
                             else if (objAttachments != null && string.Compare(objAttachments.ContentType, 0, "image/", 0, "image/" .Length, true) == 0)
                             {
-                                MsgBody += string.Format("<hr><img src=\"{0}\">", "'" + fileName + "'");
+                                MsgBody += string.Format("<hr><img src=\"{0}\">", fileName);
                             }
 
                         }//for
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
                         if (ExportType == "HTML")
                         {
+                            Message.ObjLogger.Error("MailToHtml->GenerateHtmlFromEml :: ", ex);
                         }
                         else
                         {
@@ -2105,7 +2110,7 @@ namespace HtmlWriter2
                                 foreach (char c in chr)
                                 {
                                     sb1.Append(c);
-                                    if (iter++ % 100 == 0)
+                                    if (cnt++ % 100 == 0)
                                     {
                                         sb1.Append("\n");
                                     }
@@ -2119,14 +2124,14 @@ namespace HtmlWriter2
                                 foreach (char c in chr)
                                 {
                                     sb1.Append(c);
-                                    if (iter++ % 100 == 0)
+                                    if (cnt++ % 100 == 0)
                                     {
                                         sb1.Append("\n");
                                     }
                                 }
                                 lst[0] = sb1.ToString();
                             }
-                            sbHeader.Append(s[i] + " : " + lst[0] + "<br>");
+                            sbHeader.Append(s[i] + " : " + _FormatHtmlTag(lst[0]) + "<br>");
                         }
 
                         sbHeader.Append("</body></html>");
@@ -2146,13 +2151,12 @@ namespace HtmlWriter2
                 if (ExportType == "HTML")
                 {
                     htmlFileName = objWriterParam.TempStorageFolderPath + @"\Sys_Html.html";
-                    System.IO.FileStream fs = null;
                     byte[] bytemessagedocbody = null;
-                    fs = new System.IO.FileStream(htmlFileName, System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.None);
-                    bytemessagedocbody = System.Text.Encoding.UTF8.GetBytes(MsgBody);
-                    fs.Write(bytemessagedocbody, 0, bytemessagedocbody.Length);
-                    fs.Close();
-                    fs.Dispose();
+                    using (System.IO.FileStream fs = new System.IO.FileStream(htmlFileName, System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.None))
+                    {
+                        bytemessagedocbody = System.Text.Encoding.UTF8.GetBytes(MsgBody);
+                        fs.Write(bytemessagedocbody, 0, bytemessagedocbody.Length);
+                    }
                 }
                 {
                     objWriterParam.HtmlContent = null;
@@ -2263,7 +2267,7 @@ namespace HtmlWriter2
             try
             {
                 if (string.IsNullOrEmpty(html)) return html;
-                while (testString.Contains("META"))
+                while (testString.IndexOf("META", StringComparison.OrdinalIgnoreCase) >= 0)
                 {
                     strtIndex = html.IndexOf("meta", endIndex, StringComparison.OrdinalIgnoreCase);
                     endIndex = html.IndexOf(">", strtIndex, StringComparison.OrdinalIgnoreCase);
@@ -2271,7 +2275,7 @@ namespace HtmlWriter2
                     html = html.Insert(endIndex, rejoin);
                 }
                 testString = html;
-                while (testString.Contains("IMG"))
+                while (testString.IndexOf("IMG", StringComparison.OrdinalIgnoreCase) >= 0)
                 {
                     strtIndex = html.IndexOf("IMG", endIndex, StringComparison.OrdinalIgnoreCase);
                     endIndex = html.IndexOf(">", strtIndex, StringComparison.OrdinalIgnoreCase);

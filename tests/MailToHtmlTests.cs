@@ -137,6 +137,38 @@ namespace HtmlWriter2.Tests
         }
 
         [Fact]
+        public void SharePathKeepsItsLeadingBackslashes()
+        {
+            string dest = Path.Combine(root, "out");
+
+            // \\tmp\...\out: Mono maps it back onto dest
+            ExportFile(WriteEml("mail.eml"), "\\" + dest.Replace('/', '\\'));
+
+            Assert.True(File.Exists(Path.Combine(dest, "mail.html")));
+            Assert.Equal(Notes, File.ReadAllBytes(Path.Combine(dest, "mail", "notes.txt")));
+        }
+
+        [Fact]
+        public void SecondMessageOfTheSameNameLinksItsOwnAttachments()
+        {
+            string dest = Path.Combine(root, "out");
+            string eml = WriteEml("mail.eml");
+            ExportFile(eml, dest);
+            BodyBuilder builder = new BodyBuilder();
+            builder.TextBody = "Second";
+            builder.Attachments.Add("notes.txt", Encoding.ASCII.GetBytes("other notes"));
+            builder.Attachments.Add("photo.png", Png);
+            MimeMessage second = new MimeMessage();
+            second.Body = builder.ToMessageBody();
+            second.WriteTo(eml);
+
+            string page = ExportFile(eml, dest);
+
+            Assert.Equal("other notes", File.ReadAllText(Links(page, "href='([^']*)'")[0]));
+            Assert.Equal(Png, File.ReadAllBytes(Links(page, "<img src=\"([^\"]*)\"").Single()));
+        }
+
+        [Fact]
         public void MsgBecomesTheSamePage()
         {
             string eml = WriteEml("mail.eml");
@@ -172,8 +204,11 @@ namespace HtmlWriter2.Tests
             mail.HTMLBody = "<html><body>See the logo: <img src=\"cid:logo1\"></body></html>";
             Attachment logo = FileAttachment("logo.png", Png);
             logo.ContentID = "logo1";
+            Attachment photo = FileAttachment("photo.png", Png);
+            photo.Hidden = true;
             mail.Attachments.Add(FileAttachment("notes.txt", Notes));
             mail.Attachments.Add(logo);
+            mail.Attachments.Add(photo);
             string dest = Path.Combine(root, "out");
             Directory.CreateDirectory(dest);
 
@@ -184,12 +219,13 @@ namespace HtmlWriter2.Tests
             Assert.Contains("bob@example.com", html);
             Assert.Contains("Minutes", html);
             string attachDir = Path.Combine(dest, "m");
-            Assert.Equal(new[] { "logo.png", "notes.txt" }, Directory.GetFiles(attachDir).Select(Path.GetFileName).OrderBy(n => n));
+            Assert.Equal(new[] { "logo.png", "notes.txt", "photo.png" }, Directory.GetFiles(attachDir).Select(Path.GetFileName).OrderBy(n => n));
             Assert.Empty(Directory.GetDirectories(attachDir));
             Assert.Equal(Notes, File.ReadAllBytes(Path.Combine(attachDir, "notes.txt")));
-            Assert.Equal(new[] { Path.Combine(attachDir, "notes.txt"), Path.Combine(attachDir, "logo.png") },
+            Assert.Equal(new[] { "notes.txt", "logo.png", "photo.png" }.Select(n => Path.Combine(attachDir, n)),
                 Links(page, "href='([^']*)'"));
-            Assert.Equal(Path.Combine(attachDir, "logo.png"), Links(page, "<img src=\"([^\"]*)\"").Single());
+            Assert.Equal(new[] { "logo.png", "photo.png" }.Select(n => Path.Combine(attachDir, n)),
+                Links(page, "<img src=\"([^\"]*)\""));
         }
 
         [Fact]
@@ -269,7 +305,8 @@ namespace HtmlWriter2.Tests
             string html = File.ReadAllText(Export(createParams));
 
             string headers = html.Substring(html.IndexOf("<b>Email Header:</b> <br>"));
-            Assert.Contains("Subject : Quarterly <report><br>", headers);
+            Assert.Contains("Subject : Quarterly &lt;report&gt;<br>", headers);
+            Assert.Contains("From : Alice Sender &lt;alice@example.com&gt;<br>", headers);
             Assert.Contains("Importance : high<br>", headers);
             Assert.Contains("Cc : dave@example.com<br>", headers);
         }
@@ -314,14 +351,17 @@ namespace HtmlWriter2.Tests
         [Fact]
         public void FailedAttachmentCopyForOtherWriterNestsNoFolders()
         {
+            // a name of 254 bytes: the second export's numbered copy, 257 bytes, is one the file system refuses
             Mail mail = new Mail();
-            mail.Subject = "Too long";
-            mail.Attachments.Add(FileAttachment(new string('n', 300) + ".txt", Notes));
+            mail.Subject = "Twice";
+            mail.Attachments.Add(FileAttachment(new string('\u00e9', 125) + ".txt", Notes));
             string dest = Path.Combine(root, "out");
-            CreateParams createParams = Params(mail, dest, "m");
-            createParams.TempStorageFolderPath = Path.Combine(root, "temp");
-
-            Export(createParams);
+            for (int i = 0; i < 2; i++)
+            {
+                CreateParams createParams = Params(mail, dest, "m");
+                createParams.TempStorageFolderPath = Path.Combine(root, "temp");
+                Export(createParams);
+            }
 
             Assert.Empty(Directory.GetDirectories(Path.Combine(dest, "m")));
         }
