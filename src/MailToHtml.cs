@@ -969,10 +969,7 @@ namespace HtmlWriter2
                             //We don't want to display this text in Attcahment Description.
                             if (m_strDestAttchPath != "CDTPL")
                             {
-                                if (!string.IsNullOrEmpty(p_attach.Name))
-                                    p_AttachName = m_strDestAttchPath + @"\" + savedFileName;
-                                else
-                                    p_AttachName = m_strDestAttchPath + @"\" + savedFileName;
+                                p_AttachName = m_strDestAttchPath + @"\" + savedFileName;
                             }
                             else //When attach folder is created at the destination we must use the destination folder path.
                             {
