@@ -101,7 +101,6 @@ namespace HtmlWriter2
                     rndm = new Random();
                     //create unique temp path  
                     TempPath = p_Params.TempStorageFolderPath + "(" + rndm.Next().ToString() + ")";
-                    p_Params.TempStorageFolderPath = null;
                     p_Params.TempStorageFolderPath = TempPath;
                 }
                 //We check the emlfilepath first if not empty we try to convert eml else we convert the mail item 
@@ -245,7 +244,6 @@ namespace HtmlWriter2
                                 }
                                 catch (IOException e)
                                 {
-                                    bool result = true;
                                     int errorCode = Marshal.GetHRForException(e) & ((1 << 16) - 1);
                                     if (errorCode == 39 || errorCode == 112)// These two error codes indicate that your drive is full.
                                     {
@@ -617,7 +615,6 @@ namespace HtmlWriter2
                         }
                         catch (IOException e)
                         {
-                            bool result = true;
                             int errorCode = Marshal.GetHRForException(e) & ((1 << 16) - 1);
                             if (errorCode == 39 || errorCode == 112)// These two error codes indicate that your drive is full.
                             {
@@ -740,7 +737,6 @@ namespace HtmlWriter2
                             }
                             catch (IOException e)
                             {
-                                bool result = true;
                                 int errorCode = Marshal.GetHRForException(e) & ((1 << 16) - 1);
                                 if (errorCode == 39 || errorCode == 112)// These two error codes indicate that your drive is full.
                                 {
@@ -773,7 +769,6 @@ namespace HtmlWriter2
                     }
                     catch (IOException e)
                     {
-                        bool result = true;
                         int errorCode = Marshal.GetHRForException(e) & ((1 << 16) - 1);
                         if (errorCode == 39 || errorCode == 112)// These two error codes indicate that your drive is full.
                         {
@@ -820,7 +815,6 @@ namespace HtmlWriter2
             string sFinalPath = Path.GetDirectoryName(SavedFilePath);
             string m_strSrcAttchPath = null;
             string m_strDestAttchPath = null;
-            System.IO.FileStream _FileStream = null;
             m_isRaiseLongFilePath = true;
             try
             {
@@ -841,7 +835,6 @@ namespace HtmlWriter2
                             }
                             catch (IOException e)
                             {
-                                bool result = true;
                                 int errorCode = Marshal.GetHRForException(e) & ((1 << 16) - 1);
                                 if (errorCode == 39 || errorCode == 112)// These two error codes indicate that your drive is full.
                                 {
@@ -932,7 +925,6 @@ namespace HtmlWriter2
                         }
                         catch (IOException e)
                         {
-                            bool result = true;
                             int errorCode = Marshal.GetHRForException(e) & ((1 << 16) - 1);
                             if (errorCode == 39 || errorCode == 112)// These two error codes indicate that your drive is full.
                             {
@@ -1202,7 +1194,6 @@ namespace HtmlWriter2
         private void SaveAttachToTempFolder(Mail p_mail, string p_strTempPath, ref List<string> AttchList, CreateParams p_Params)
         {
             MailManipulator obj = null;
-            ArrayList AttachmentList = null;
             MsgConvert.LicenseKey = "YOUR_MAILBEE_LICENSE_KEY";
             MsgConvert msgConverter = null;
             int hitCount = 0;
@@ -1274,8 +1265,6 @@ namespace HtmlWriter2
                 //freeing up the memory for resources
                 obj = null;
                 msgConverter = null;
-                if (AttachmentList != null)
-                    AttachmentList = null;
             }
         }//
 
@@ -1342,7 +1331,6 @@ namespace HtmlWriter2
             }
             catch (IOException e)
             {
-                bool result = true;
                 int errorCode = Marshal.GetHRForException(e) & ((1 << 16) - 1);
                 if (errorCode == 39 || errorCode == 112)// These two error codes indicate that your drive is full.
                 {
@@ -1431,21 +1419,13 @@ namespace HtmlWriter2
             htmlFileName = null;
             string emailContent = null;
             System.Text.StringBuilder sb = null;
-            string[] Tos = null;
-            string[] Ccs = null;
             string[] Bccs = null;
-            string[] to = null;
             StringBuilder sbHtml = new System.Text.StringBuilder();
-            int charsLeftCount = 0;
             try
             {
                 objMail = (Mail)p_Params.objGenericMsgItem;
                 if (objMail != null)
                 {
-                    if (objMail.To != null)
-                        Tos = objMail.To.Split(new char[] { ';' });
-                    if (objMail.CC != null)
-                        Ccs = objMail.CC.Split(new char[] { ';' });
                     if (objMail.BCC != null)
                         Bccs = objMail.BCC.Split(new char[] { ';' });
                     emailContent = objMail.HTMLBody;
@@ -1595,14 +1575,12 @@ namespace HtmlWriter2
                 else//THis is application only in RCM code.
                 {
                     //This below code used to generate mail According to the font type and size and color.
-                    p_Params.HtmlContent = null;
                     p_Params.HtmlContent = emailContent;
                 }
                 objMail = null;
             }
             catch (IOException e)
             {
-                bool result = true;
                 int errorCode = Marshal.GetHRForException(e) & ((1 << 16) - 1);
                 if (errorCode == 39 || errorCode == 112)// These two error codes indicate that your drive is full.
                 {
@@ -1648,7 +1626,6 @@ namespace HtmlWriter2
             bool rValue = true;
                       
             System.Text.StringBuilder sb = null;
-            System.Random EMLexceptionCache = new System.Random();
             htmlFileName = string.Empty;
             char[] tosplit = { ';' };           
             System.DateTime dt;
@@ -1658,7 +1635,6 @@ namespace HtmlWriter2
             Mail objMail = (Mail)objWriterParam.objGenericMsgItem;
             objWriterParam.AttachmentsName = new System.Collections.ArrayList();
             MailBee.Mime.Attachment objAttachments = default(MailBee.Mime.Attachment);
-            bool flag;
             int AttchmentsCount;
             Chilkat.Email email = new Chilkat.Email();
             Aspose.Email.MailMessage aspose_msg = new Aspose.Email.MailMessage();
@@ -1693,8 +1669,7 @@ namespace HtmlWriter2
                     temEmlPath = Path.GetDirectoryName(emlFile);
                     EmlPath = temEmlPath + Path.DirectorySeparatorChar + Path.GetFileNameWithoutExtension(emlFile) + ".eml";
                     MailBee.Global.LicenseKey = "YOUR_MAILBEE_LICENSE_KEY";
-                    MsgConvert objMsgToEml = null;
-                    objMsgToEml = new MailBee.Outlook.MsgConvert();
+                    MsgConvert objMsgToEml = new MailBee.Outlook.MsgConvert();
                     objMsgToEml.MsgAsUnicode = true;
 
                     objMsgToEml.MsgToEml(emlFile, EmlPath);
@@ -1790,18 +1765,13 @@ namespace HtmlWriter2
 
                     sb.Append("</tr>");
                     //To
-                    string logmsg3 = null;
                     EmailAddressCollection colTo = objMailMessage.To;
-                    logmsg3 = objMailMessage.To.ToString();
-                    int count = colTo.Count;
                     if (colTo != null)
                     {
-                        logmsg3 = null;
-                        objMail.To = logmsg3 = objMailMessage.To.ToString();
+                        objMail.To = objMailMessage.To.ToString();
                         string[] tos = objMail.To.Split(tosplit, StringSplitOptions.RemoveEmptyEntries);
                         if (tos.Length > 1)
                         {
-                            int i = 1;
                             string toBind = "";
                             foreach (string ToAddress in tos)
                             {
@@ -1822,18 +1792,13 @@ namespace HtmlWriter2
                         }
                     }
                     //CC
-                    string logmsg4 = null;
                     EmailAddressCollection colCC = objMailMessage.Cc;
-                    logmsg4 = objMailMessage.Cc.ToString();
-                    int CCcount = colCC.Count;
                     if (colCC != null)
                     {
-                        logmsg4 = null;
-                        objMail.CC = logmsg4 = objMailMessage.Cc.ToString();
+                        objMail.CC = objMailMessage.Cc.ToString();
                         string[] tos = objMail.CC.Split(tosplit, StringSplitOptions.RemoveEmptyEntries);
                         if (tos.Length > 1)
                         {
-                            int i = 1;
                             string toBind = "";
                             foreach (string ToAddress in tos)
                             {
@@ -1857,11 +1822,9 @@ namespace HtmlWriter2
                     if (colBcc != null)
                     {
                         objMail.BCC = objMailMessage.Bcc.ToString();
-                        string Bcc = objMail.BCC;
                         string[] tos = objMail.BCC.Split(tosplit, StringSplitOptions.RemoveEmptyEntries);
                         if (tos.Length > 1)
                         {
-                            int i = 1;
                             string toBind = "";
                             foreach (string ToAddress in tos)
                             {
@@ -1951,7 +1914,6 @@ namespace HtmlWriter2
                             {
                                 continue;
                             }
-                            string extensiion = System.IO.Path.GetExtension(objAttachments.Filename);
                             if (AttachmentFileName.Length - 4 > 100)//window 260 char limitation so restricted to 100 chars for filename, extension and attachname. Extension length may vary.
                             {
                                 string strFileName = AttachmentFileName;
@@ -2081,7 +2043,6 @@ namespace HtmlWriter2
                         sbHeader.Append("<b>Email Header:</b> <br>");
                         for (int i = 0; i < ccode.Count; i++)
                         {
-                            string d = string.Empty;
                             int cnt = 1;
                             string[] s = ccode.AllKeys;
                             string[] lst = ccode.GetValues(s[i]);
@@ -2156,7 +2117,6 @@ namespace HtmlWriter2
                     }
                 }
                 {
-                    objWriterParam.HtmlContent = null;
                     objWriterParam.HtmlContent = MsgBody;
                 }
                 objMailMessage.Dispose();
@@ -2166,7 +2126,6 @@ namespace HtmlWriter2
             }
             catch (IOException e)
             {
-                bool result = true;
                 int errorCode = Marshal.GetHRForException(e) & ((1 << 16) - 1);
                 if (errorCode == 39 || errorCode == 112)// These two error codes indicate that your drive is full.
                 {
@@ -2175,8 +2134,6 @@ namespace HtmlWriter2
             }
             catch (Exception ex)
             {
-                flag = false;
-
                 Message.ObjLogger.Error(ex.Message + "\n" + ex.StackTrace);
                 rValue = false;
             }
@@ -2191,7 +2148,7 @@ namespace HtmlWriter2
                     objWriterParam = null;
                 }
             }
-            return rValue; //only if flag is false we have to process
+            return rValue;
         }
 
         public string ApplyFontSizeFontandFontclr(string html, CreateParams objWriterParam)
