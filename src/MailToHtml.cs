@@ -92,7 +92,7 @@ namespace HtmlWriter2
                 if (p_Params != null)
                 {
                     mail = (Mail)p_Params.objGenericMsgItem;
-                    EmlFilePath = ((Mail)p_Params.objGenericMsgItem).m_strEMLFilePath;
+                    EmlFilePath = mail.m_strEMLFilePath;
                 }
                 if (string.IsNullOrEmpty(p_Params.TempStorageFolderPath))
                 {
@@ -111,7 +111,7 @@ namespace HtmlWriter2
                     //We save all attach to temp folder
                     if (!Directory.Exists(p_Params.TempStorageFolderPath))
                         Directory.CreateDirectory(p_Params.TempStorageFolderPath);
-                    SaveAttachToTempFolder((Mail)p_Params.objGenericMsgItem, p_Params.TempStorageFolderPath, ref AttchList, p_Params);
+                    SaveAttachToTempFolder(mail, p_Params.TempStorageFolderPath, ref AttchList, p_Params);
                     //Then Convert mail item to html file
                     GenerateHtmlFromMailObject(p_Params, out m_strTempPath);
                     //This code executing only in case of converting mailobject for other writers
@@ -1202,10 +1202,10 @@ namespace HtmlWriter2
             {
                 obj = new MailManipulator();
                 msgConverter = new MsgConvert();
-                if (((GenericMessageItem)p_mail).Attachments != null)
+                if (p_mail.Attachments != null)
                 {
                     // saving the attachments to temporary folder.
-                    foreach (TORTEZA.SysMessagingItems.Attachment att in ((GenericMessageItem)p_mail).Attachments)
+                    foreach (TORTEZA.SysMessagingItems.Attachment att in p_mail.Attachments)
                     {
                         try
                         {
@@ -1444,13 +1444,13 @@ namespace HtmlWriter2
                         sb.Append("<html><font face=\"Courier New,Arial\" size=4>");
                     sb.Append("<table>");
                     if (!string.IsNullOrEmpty(objMail.SenderName))
-                        sb.Append("<tr><td style = 'vertical-align:top;'><b>From:</b> </td><td>" + _FormatHtmlTag(objMail.SenderName.ToString()) + "</td></tr>");
+                        sb.Append("<tr><td style = 'vertical-align:top;'><b>From:</b> </td><td>" + _FormatHtmlTag(objMail.SenderName) + "</td></tr>");
                     sb.Append("<tr><td><b>Sent:</b> </td><td>" + _FormatHtmlTag(objMail.SentOn.ToString()) + "</td></tr>");
                     //To
                     if (objMail.To != null)
                     {
                         sb.Append("<tr><td style = 'vertical-align:top;'><b>To:</b> </td>");
-                        sb.Append("<td>" + _FormatHtmlTag(objMail.To.ToString()) + "</td>");                 
+                        sb.Append("<td>" + _FormatHtmlTag(objMail.To) + "</td>");                 
                         sb.Append("</tr>");
                         sb.Append("<br>");
                     }
@@ -1458,7 +1458,7 @@ namespace HtmlWriter2
                     if (objMail.CC != null)
                     {
                         sb.Append("<tr><td style = 'vertical-align:top;'><b>Cc:</b> </td>");
-                        sb.Append("<td>" + _FormatHtmlTag(objMail.CC.ToString()) + "</td>");
+                        sb.Append("<td>" + _FormatHtmlTag(objMail.CC) + "</td>");
                         sb.Append("</tr>");
                         sb.Append("<br>");
                     }
@@ -1466,7 +1466,7 @@ namespace HtmlWriter2
                     if (Bccs != null)
                     {
                         sb.Append("<tr><td style = 'vertical-align:top;'><b>Bcc:</b> </td>");
-                        sb.Append("<td>" + _FormatHtmlTag(objMail.BCC.ToString()) + "</td>");
+                        sb.Append("<td>" + _FormatHtmlTag(objMail.BCC) + "</td>");
                         sb.Append("</tr>");
                         sb.Append("<br>");
                     }
@@ -1475,16 +1475,16 @@ namespace HtmlWriter2
                             , "<td>" + _FormatHtmlTag(objMail.Subject) + "</td>"));
                     sb.Append("</tr>");
                     sb.Append("<br>");
-                    if (((GenericMessageItem)objMail).Attachments != null)
+                    if (objMail.Attachments != null)
                     {
-                        if (((GenericMessageItem)objMail).Attachments.Count > 0)
+                        if (objMail.Attachments.Count > 0)
                         {
                             sb.Append("<tr><td style = 'vertical-align:top;'><b>Attachments:</b></td>");
                             sb.Append("<b>Attachment:</b> ");
-                            for (int i = 0; i < ((GenericMessageItem)objMail).Attachments.Count; i++)
+                            for (int i = 0; i < objMail.Attachments.Count; i++)
                             {
                                 string AttachmentFileName = null;
-                                TORTEZA.SysMessagingItems.Attachment objAttachment = (TORTEZA.SysMessagingItems.Attachment)((GenericMessageItem)objMail).Attachments[i];
+                                TORTEZA.SysMessagingItems.Attachment objAttachment = (TORTEZA.SysMessagingItems.Attachment)objMail.Attachments[i];
                                 if (objAttachment.FileName != null)
                                     AttachmentFileName = objAttachment.FileName;
                                 else if (objAttachment.DisplayName != null)
@@ -1510,7 +1510,7 @@ namespace HtmlWriter2
                                      ? RemoveInvalidCharsFromFileName(p_Params.DestinationFileNameWithoutExtension) : p_Params.TempStorageFolderPath, AttachmentFileName);
                                 if (p_Params.pdfPageDetails == null)
                                 {
-                                    if (i == ((GenericMessageItem)objMail).Attachments.Count - 1)
+                                    if (i == objMail.Attachments.Count - 1)
                                         sbHtml.Append("<a href='" + fileName + "'><font color='blue'><u>" + AttachmentFileName + "</u></font></a>");
                                     else
                                         sbHtml.Append("<a href='" + fileName + "'><font color='blue'><u>" + AttachmentFileName + "</u></font></a>,");
@@ -1518,7 +1518,7 @@ namespace HtmlWriter2
                                 }
                                 else//below code is used in OWS RCM for PDF
                                 {
-                                    if (i == ((GenericMessageItem)objMail).Attachments.Count - 1)                                       
+                                    if (i == objMail.Attachments.Count - 1)                                       
                                         sbHtml.Append("<font color='blue'><u>" + AttachmentFileName + "</u></font>");
                                     else                                      
                                         sbHtml.Append("<font color='blue'><u>" + AttachmentFileName + "</u></font>,");
@@ -1629,12 +1629,11 @@ namespace HtmlWriter2
             htmlFileName = string.Empty;
             char[] tosplit = { ';' };           
             System.DateTime dt;
-            dt = default(System.DateTime);
             MailMessage objMailMessage = null;
             System.Text.StringBuilder sbHtml = new System.Text.StringBuilder();
             Mail objMail = (Mail)objWriterParam.objGenericMsgItem;
             objWriterParam.AttachmentsName = new System.Collections.ArrayList();
-            MailBee.Mime.Attachment objAttachments = default(MailBee.Mime.Attachment);
+            MailBee.Mime.Attachment objAttachments = null;
             int AttchmentsCount;
             Chilkat.Email email = new Chilkat.Email();
             Aspose.Email.MailMessage aspose_msg = new Aspose.Email.MailMessage();
@@ -1652,16 +1651,7 @@ namespace HtmlWriter2
                     font = "<font size=4 color=black face=\"Arial\">";
                 }
 
-                if (objMail.LastModificationTime.ToString() == "01-01-0001 12.00.00 AM" || objMail.LastModificationTime.ToString() == "01-01-0001 12:00:00 AM")
-                {
-
-                    dt = objMail.SentOn; //From OBJECT
-
-                }
-                else
-                {
-                    dt = objMail.SentOn; //From OBJECT
-                }
+                dt = objMail.SentOn; //From OBJECT
 
                 string EmlPath = null, temEmlPath;
                 if (emlFile.EndsWith(".msg", StringComparison.OrdinalIgnoreCase))
@@ -1740,116 +1730,112 @@ namespace HtmlWriter2
                 sb.Append("<td><span style='max-width:700px;word-wrap:break-word;'>" + font + "<dt>" + dt.ToString() + "</dt></font></span></td>");
                 sb.Append("</tr>");
 
-                if (true == true)
+                string logmsg1 = objMail.SenderName;
+                string logmsg = string.Empty;
+                if(objMailMessage.From!=null)
                 {
+                    logmsg = objMailMessage.From.ToString();
+                    logmsg = logmsg.Replace("\"", "");
+                }
+                else if (objMail.SenderName!=null &&(logmsg!=objMail.SenderName))
+                {
+                    logmsg = objMail.SenderName;
+                    }
 
-                    string logmsg1 = objMail.SenderName;
-                    string logmsg = string.Empty;
-                    if(objMailMessage.From!=null)
-                    {
-                        logmsg = objMailMessage.From.ToString();
-                        logmsg = logmsg.Replace("\"", "");
-                    }
-                    else if (objMail.SenderName!=null &&(logmsg!=objMail.SenderName))
-                    {
-                        logmsg = objMail.SenderName;
-                        }
+                sb.Append("<tr><td style = 'vertical-align:top;'>" + font + "<b>From:</b> </font>");
+              if(logmsg!=null && logmsg.Contains("<") || logmsg.Contains(">"))
+                {
+                    sb.Append("<td><dt>" + font + _FormatHtmlTag(logmsg) + "</font></dt></td>");
+                }
+                else
+                sb.Append("<td>" + font + "<dt>" + logmsg1 + "</dt></font></td>");
 
-                    sb.Append("<tr><td style = 'vertical-align:top;'>" + font + "<b>From:</b> </font>");
-                  if(logmsg!=null && logmsg.Contains("<") || logmsg.Contains(">"))
+                sb.Append("</tr>");
+                //To
+                EmailAddressCollection colTo = objMailMessage.To;
+                if (colTo != null)
+                {
+                    objMail.To = objMailMessage.To.ToString();
+                    string[] tos = objMail.To.Split(tosplit, StringSplitOptions.RemoveEmptyEntries);
+                    if (tos.Length > 1)
                     {
-                        sb.Append("<td><dt>" + font + _FormatHtmlTag(logmsg) + "</font></dt></td>");
-                    }
-                    else
-                    sb.Append("<td>" + font + "<dt>" + logmsg1 + "</dt></font></td>");
-
-                    sb.Append("</tr>");
-                    //To
-                    EmailAddressCollection colTo = objMailMessage.To;
-                    if (colTo != null)
-                    {
-                        objMail.To = objMailMessage.To.ToString();
-                        string[] tos = objMail.To.Split(tosplit, StringSplitOptions.RemoveEmptyEntries);
-                        if (tos.Length > 1)
+                        string toBind = "";
+                        foreach (string ToAddress in tos)
                         {
-                            string toBind = "";
-                            foreach (string ToAddress in tos)
-                            {
-                                if (!string.IsNullOrEmpty(ToAddress))
-                                    toBind = toBind + "\n" + ToAddress + ";";
-                            }
-                            if (!string.IsNullOrEmpty(toBind))
-                                toBind = toBind.TrimEnd(new char[] { ';' });
-                            sb.Append("<tr><td style = 'vertical-align:top;'>" + font + "<b>To:</b> </font></td>");
-                            sb.Append("<td><span style='max-width:700px;word-wrap:break-word;'>" + font + "<dt>" + To + "</dt></font></span></td>");
-                            sb.Append("</tr>");
+                            if (!string.IsNullOrEmpty(ToAddress))
+                                toBind = toBind + "\n" + ToAddress + ";";
                         }
-                        else
-                        {
-                            sb.Append("<tr><td style = 'vertical-align:top;'>" + font + "<b>To:</b> </font></td>");
-                            sb.Append("<td><span style='max-width:700px;word-wrap:break-word;'>" + font + "<dt>" + To + "</dt></font></span></td>");
-                            sb.Append("</tr>");
-                        }
-                    }
-                    //CC
-                    EmailAddressCollection colCC = objMailMessage.Cc;
-                    if (colCC != null)
-                    {
-                        objMail.CC = objMailMessage.Cc.ToString();
-                        string[] tos = objMail.CC.Split(tosplit, StringSplitOptions.RemoveEmptyEntries);
-                        if (tos.Length > 1)
-                        {
-                            string toBind = "";
-                            foreach (string ToAddress in tos)
-                            {
-                                if (!string.IsNullOrEmpty(ToAddress))
-                                    toBind = toBind + "\n" + ToAddress + ";";
-                            }
-                            if (!string.IsNullOrEmpty(toBind))
-                                toBind = toBind.TrimEnd(new char[] { ';' });
-                            sb.Append("<tr><td style = 'vertical-align:top;'>" + font + "<b>Cc:</b> </font></td>");
-                            sb.Append("<td><span style='max-width:700px;word-wrap:break-word;'>" + font + "<dt>" + Cc + "</dt></font></span></td>");
-                            sb.Append("</tr>");
-                        }
-                        else
-                        {
-                            sb.Append("<tr><td style = 'vertical-align:top;'>" + font + "<b>Cc:</b> </font></td>");
-                            sb.Append("<td><span style='max-width:700px;word-wrap:break-word;'>" + font + "<dt>" + Cc + "</dt></font></span></td>");
-                            sb.Append("</tr>");
-                        }
-                    }
-                    EmailAddressCollection colBcc = objMailMessage.Bcc;
-                    if (colBcc != null)
-                    {
-                        objMail.BCC = objMailMessage.Bcc.ToString();
-                        string[] tos = objMail.BCC.Split(tosplit, StringSplitOptions.RemoveEmptyEntries);
-                        if (tos.Length > 1)
-                        {
-                            string toBind = "";
-                            foreach (string ToAddress in tos)
-                            {
-                                if (!string.IsNullOrEmpty(ToAddress))
-                                    toBind = toBind + "\n" + ToAddress + ";";
-                            }
-                            if (!string.IsNullOrEmpty(toBind))
-                                toBind = toBind.TrimEnd(new char[] { ';' });
-                            sb.Append("<tr><td style = 'vertical-align:top;'>" + font + "<b>Bcc:</b> </font></td>");
-                            sb.Append("<td><span style='max-width:700px;word-wrap:break-word;'>" + font + "<dt>" + Bcc1 + "</dt></font></span></td>");
-                            sb.Append("</tr>");
-                        }
-                        else
-                        {
-                            sb.Append("<tr><td style = 'vertical-align:top;'>" + font + "<b>Bcc:</b> </font></td>");
-                            sb.Append("<td><span style='max-width:700px;word-wrap:break-word;'>" + font + "<dt>" + Bcc1 + "</dt></font></span></td>");
-                            sb.Append("</tr>");
-                        }
-                    }
-                    if (!string.IsNullOrEmpty(Priority))
-                    {
-                        sb.Append("<tr><td style = 'vertical-align:top;'>" + font + "<b>Importance:</b> </font></td>");
-                        sb.Append("<td><span style='max-width:700px;word-wrap:break-word;'>" + font + "<dt>" + Priority + "</dt></font></span></td>");
+                        if (!string.IsNullOrEmpty(toBind))
+                            toBind = toBind.TrimEnd(new char[] { ';' });
+                        sb.Append("<tr><td style = 'vertical-align:top;'>" + font + "<b>To:</b> </font></td>");
+                        sb.Append("<td><span style='max-width:700px;word-wrap:break-word;'>" + font + "<dt>" + To + "</dt></font></span></td>");
                         sb.Append("</tr>");
                     }
+                    else
+                    {
+                        sb.Append("<tr><td style = 'vertical-align:top;'>" + font + "<b>To:</b> </font></td>");
+                        sb.Append("<td><span style='max-width:700px;word-wrap:break-word;'>" + font + "<dt>" + To + "</dt></font></span></td>");
+                        sb.Append("</tr>");
+                    }
+                }
+                //CC
+                EmailAddressCollection colCC = objMailMessage.Cc;
+                if (colCC != null)
+                {
+                    objMail.CC = objMailMessage.Cc.ToString();
+                    string[] tos = objMail.CC.Split(tosplit, StringSplitOptions.RemoveEmptyEntries);
+                    if (tos.Length > 1)
+                    {
+                        string toBind = "";
+                        foreach (string ToAddress in tos)
+                        {
+                            if (!string.IsNullOrEmpty(ToAddress))
+                                toBind = toBind + "\n" + ToAddress + ";";
+                        }
+                        if (!string.IsNullOrEmpty(toBind))
+                            toBind = toBind.TrimEnd(new char[] { ';' });
+                        sb.Append("<tr><td style = 'vertical-align:top;'>" + font + "<b>Cc:</b> </font></td>");
+                        sb.Append("<td><span style='max-width:700px;word-wrap:break-word;'>" + font + "<dt>" + Cc + "</dt></font></span></td>");
+                        sb.Append("</tr>");
+                    }
+                    else
+                    {
+                        sb.Append("<tr><td style = 'vertical-align:top;'>" + font + "<b>Cc:</b> </font></td>");
+                        sb.Append("<td><span style='max-width:700px;word-wrap:break-word;'>" + font + "<dt>" + Cc + "</dt></font></span></td>");
+                        sb.Append("</tr>");
+                    }
+                }
+                EmailAddressCollection colBcc = objMailMessage.Bcc;
+                if (colBcc != null)
+                {
+                    objMail.BCC = objMailMessage.Bcc.ToString();
+                    string[] tos = objMail.BCC.Split(tosplit, StringSplitOptions.RemoveEmptyEntries);
+                    if (tos.Length > 1)
+                    {
+                        string toBind = "";
+                        foreach (string ToAddress in tos)
+                        {
+                            if (!string.IsNullOrEmpty(ToAddress))
+                                toBind = toBind + "\n" + ToAddress + ";";
+                        }
+                        if (!string.IsNullOrEmpty(toBind))
+                            toBind = toBind.TrimEnd(new char[] { ';' });
+                        sb.Append("<tr><td style = 'vertical-align:top;'>" + font + "<b>Bcc:</b> </font></td>");
+                        sb.Append("<td><span style='max-width:700px;word-wrap:break-word;'>" + font + "<dt>" + Bcc1 + "</dt></font></span></td>");
+                        sb.Append("</tr>");
+                    }
+                    else
+                    {
+                        sb.Append("<tr><td style = 'vertical-align:top;'>" + font + "<b>Bcc:</b> </font></td>");
+                        sb.Append("<td><span style='max-width:700px;word-wrap:break-word;'>" + font + "<dt>" + Bcc1 + "</dt></font></span></td>");
+                        sb.Append("</tr>");
+                    }
+                }
+                if (!string.IsNullOrEmpty(Priority))
+                {
+                    sb.Append("<tr><td style = 'vertical-align:top;'>" + font + "<b>Importance:</b> </font></td>");
+                    sb.Append("<td><span style='max-width:700px;word-wrap:break-word;'>" + font + "<dt>" + Priority + "</dt></font></span></td>");
+                    sb.Append("</tr>");
                 }
 
                 string subject = _FormatHtmlTag(objMailMessage.Subject);
@@ -1861,13 +1847,11 @@ namespace HtmlWriter2
                     sb.Insert(0, "<meta HTTP-EQUIV=\"Content-Type\" Content=\"text-html; charset=utf-8\">");
                 }
                 subject = ProcessTags(subject);
-                sb.Append((string.Format("<tr> <td style = 'vertical-align:top;'>" + font + "<b>Subject:</b>{0}\r\n</font></td>"
-                  , "<td><dt>" + font + _FormatHtmlTag(subject) + "</font></dt></td>")));
+                sb.Append(string.Format("<tr> <td style = 'vertical-align:top;'>" + font + "<b>Subject:</b>{0}\r\n</font></td>"
+                  , "<td><dt>" + font + _FormatHtmlTag(subject) + "</font></dt></td>"));
                 sb.Append("</tr>");
 
-                ArrayList Attachments = new ArrayList();
-                Attachments.Add(((GenericMessageItem)objWriterParam.objGenericMsgItem).Attachments); //From OBJECT
-                ArrayList AttList = (ArrayList)Attachments[0];
+                ArrayList AttList = objWriterParam.objGenericMsgItem.Attachments; //From OBJECT
 
                 AttchmentsCount = 0;
                 MailBee.Mime.AttachmentCollection AttColl = objMailMessage.Attachments;
@@ -2009,9 +1993,8 @@ namespace HtmlWriter2
                 sb.Append("</tr>");
                 sb.Append("</table>");
                 
-                Regex obMetaTag1 = new Regex("(<meta[^>]*charset[ \t]*=[ \t\"]*)([^<> \r\n\"]*)", RegexOptions.IgnoreCase | RegexOptions.Multiline);
-                MsgBody = obMetaTag1.Replace(MsgBody, "$1utf-8");
-                if (!obMetaTag1.IsMatch(MsgBody))
+                MsgBody = obMetaTag.Replace(MsgBody, "$1utf-8");
+                if (!obMetaTag.IsMatch(MsgBody))
                 {
            
                     sb.Insert(0, "<meta HTTP-EQUIV=\"Content-Type\" Content=\"text-html; charset=utf-8\">");
@@ -2094,7 +2077,7 @@ namespace HtmlWriter2
 
                         sbHeader.Append("</body></html>");
 
-                        MsgBody = MsgBody + sbHeader?.ToString();
+                        MsgBody = MsgBody + sbHeader.ToString();
                     }                    
 
                 }
@@ -2116,9 +2099,7 @@ namespace HtmlWriter2
                         fs.Write(bytemessagedocbody, 0, bytemessagedocbody.Length);
                     }
                 }
-                {
-                    objWriterParam.HtmlContent = MsgBody;
-                }
+                objWriterParam.HtmlContent = MsgBody;
                 objMailMessage.Dispose();
                 objMailMessage = null;
                 AttColl = null;
