@@ -162,18 +162,18 @@ namespace HtmlWriter2
         /// <returns></returns>
         internal string CreateNewFileIsFileExistAlready(string p_strFilePath)
         {
-            string newFileName = String.Empty;
-            string resultFolder = string.Empty;
+            string folderPath = String.Empty;
+            string fileName = string.Empty;
             string fileExt = string.Empty;
             int count = 1;
             try
             {
-                resultFolder = Path.GetFileNameWithoutExtension(p_strFilePath);
-                newFileName = Path.GetDirectoryName(p_strFilePath);
+                fileName = Path.GetFileNameWithoutExtension(p_strFilePath);
+                folderPath = Path.GetDirectoryName(p_strFilePath);
                 fileExt = Path.GetExtension(p_strFilePath);
                 while (File.Exists(p_strFilePath))
                 {
-                    p_strFilePath = newFileName + @"\" + resultFolder + "(" + count++.ToString() + ")" + fileExt;
+                    p_strFilePath = folderPath + @"\" + fileName + "(" + count++.ToString() + ")" + fileExt;
                 }
             }
             catch (Exception)
@@ -569,17 +569,17 @@ namespace HtmlWriter2
                     }
                 }
 
-                string Number = fileWithoutExtension;
+                string numberedName = fileWithoutExtension;
 
                 NewFileName = fileWithoutExtension;
-                string destinationFileName = destinationPath.TrimEnd(new char[] { '\\' }) + "\\" + Number + extension;
+                string destinationFileName = destinationPath.TrimEnd(new char[] { '\\' }) + "\\" + numberedName + extension;
                 while (File.Exists(destinationFileName))
                 {
                     num = num + 1;
-                    Number = fileWithoutExtension + "(" + num.ToString() + ")";
-                    destinationFileName = destinationPath.TrimEnd(new char[] { '\\' }) + "\\" + Number + extension;
+                    numberedName = fileWithoutExtension + "(" + num.ToString() + ")";
+                    destinationFileName = destinationPath.TrimEnd(new char[] { '\\' }) + "\\" + numberedName + extension;
                 }
-                NewFileName = Number + extension;
+                NewFileName = numberedName + extension;
             }
             catch (Exception ex)
             {
@@ -901,8 +901,8 @@ namespace HtmlWriter2
             bool rValue = true;
             string m_strDestAttchPath = null;
             p_AttachName = null;
-            string sFinalPath1 = null;
-            string sFinalPath2 = null;
+            string sDestFolderPath = null;
+            string sFinalPath = null;
             bool isLongFileName = false;
             m_isRaiseLongFilePath = false;
             try
@@ -914,13 +914,13 @@ namespace HtmlWriter2
                     {
                         try
                         {
-                            sFinalPath1 = p_Params.DestinationFolderPath.TrimEnd(new char[] { '\\' });
-                            sFinalPath2 = sFinalPath1 + "\\" + RemoveInvalidCharsFromFileName(p_Params.DestinationFileNameWithoutExtension);
-                            isLongFileName = GetShortFilePathIfExceedsLongPath(p_Params.ShortFolderPath, ref sFinalPath2);
-                            sFinalPath2 = RemoveInvalidCharsFromFilePath(sFinalPath2);
-                            if (!System.IO.Directory.Exists(sFinalPath2))
+                            sDestFolderPath = p_Params.DestinationFolderPath.TrimEnd(new char[] { '\\' });
+                            sFinalPath = sDestFolderPath + "\\" + RemoveInvalidCharsFromFileName(p_Params.DestinationFileNameWithoutExtension);
+                            isLongFileName = GetShortFilePathIfExceedsLongPath(p_Params.ShortFolderPath, ref sFinalPath);
+                            sFinalPath = RemoveInvalidCharsFromFilePath(sFinalPath);
+                            if (!System.IO.Directory.Exists(sFinalPath))
                             {
-                                System.IO.Directory.CreateDirectory(sFinalPath2);
+                                System.IO.Directory.CreateDirectory(sFinalPath);
                             }
                         }
                         catch (IOException e)
@@ -933,19 +933,19 @@ namespace HtmlWriter2
                         }
                         catch (Exception)
                         {
-                            sFinalPath2 = p_Params.DestinationFolderPath.TrimEnd(new char[] { '\\' }) + @"\Attach";
-                            if (!System.IO.Directory.Exists(sFinalPath2))
-                                System.IO.Directory.CreateDirectory(sFinalPath2);
+                            sFinalPath = p_Params.DestinationFolderPath.TrimEnd(new char[] { '\\' }) + @"\Attach";
+                            if (!System.IO.Directory.Exists(sFinalPath))
+                                System.IO.Directory.CreateDirectory(sFinalPath);
                         }
 
                         if (p_attach != null)
                         {
                             if (!string.IsNullOrEmpty(p_attach.Name))
-                                m_strDestAttchPath = sFinalPath2 + @"\" + RemoveInvalidCharsFromFileName(p_attach.Name);
+                                m_strDestAttchPath = sFinalPath + @"\" + RemoveInvalidCharsFromFileName(p_attach.Name);
                             else if (!string.IsNullOrEmpty(p_attach.Filename))
-                                m_strDestAttchPath = sFinalPath2 + @"\" + RemoveInvalidCharsFromFileName(p_attach.Filename);
+                                m_strDestAttchPath = sFinalPath + @"\" + RemoveInvalidCharsFromFileName(p_attach.Filename);
                             else
-                                m_strDestAttchPath = sFinalPath2 + @"\Attachment";
+                                m_strDestAttchPath = sFinalPath + @"\Attachment";
 
                             m_strDestAttchPath = RemoveInvalidCharsFromFilePath(m_strDestAttchPath);
                             isLongFileName = GetShortFilePathIfExceedsLongPath(p_Params.ShortFolderPath, ref m_strDestAttchPath);
@@ -956,8 +956,8 @@ namespace HtmlWriter2
                             //the link names the file as saved, numbered or shortened
                             string savedFileName = Path.GetFileName(m_strDestAttchPath);
                             //In the following code we are removing the drive from the path
-                            sFinalPath2 = Path.GetDirectoryName(m_strDestAttchPath);
-                            m_strDestAttchPath = sFinalPath2.Remove(0, (sFinalPath2.LastIndexOf("\\") + 1));
+                            sFinalPath = Path.GetDirectoryName(m_strDestAttchPath);
+                            m_strDestAttchPath = sFinalPath.Remove(0, (sFinalPath.LastIndexOf("\\") + 1));
                             //We don't want to display this text in Attcahment Description.
                             if (m_strDestAttchPath != "CDTPL")
                             {
@@ -966,7 +966,7 @@ namespace HtmlWriter2
                             else //When attach folder is created at the destination we must use the destination folder path.
                             {
                                 if (!string.IsNullOrEmpty(p_attach.Name))
-                                    p_AttachName = sFinalPath2 + @"\" + savedFileName;
+                                    p_AttachName = sFinalPath + @"\" + savedFileName;
                                 else
                                     p_AttachName = m_strDestAttchPath + @"\" + savedFileName;
                             }
@@ -1135,18 +1135,18 @@ namespace HtmlWriter2
                     }
                 }
 
-                string Number = fileWithoutExtension;
+                string numberedName = fileWithoutExtension;
 
                 NewFileName = fileWithoutExtension;
-                string destinationFileName = destinationPath.TrimEnd(new char[] { '\\' }) + "\\" + Number + extension;
+                string destinationFileName = destinationPath.TrimEnd(new char[] { '\\' }) + "\\" + numberedName + extension;
                 while (File.Exists(destinationFileName))
                 {
                     num = num + 1;
-                    Number = fileWithoutExtension + "(" + num.ToString() + ")";
+                    numberedName = fileWithoutExtension + "(" + num.ToString() + ")";
                     //Ex: "IMG_3607.JPG(5).jpeg" - instead of the image pattern must be "IMG_3607(5).JPG.jpeg"
-                    destinationFileName = destinationPath.TrimEnd(new char[] { '\\' }) + "\\" + Number  + extension;
+                    destinationFileName = destinationPath.TrimEnd(new char[] { '\\' }) + "\\" + numberedName  + extension;
                 }
-                NewFileName = Number  + extension;
+                NewFileName = numberedName  + extension;
             }
             catch (Exception ex)
             {
@@ -1193,14 +1193,14 @@ namespace HtmlWriter2
         /// <param name="AttchList"></param>
         private void SaveAttachToTempFolder(Mail p_mail, string p_strTempPath, ref List<string> AttchList, CreateParams p_Params)
         {
-            MailManipulator obj = null;
+            MailManipulator objMailManipulator = null;
             MsgConvert.LicenseKey = "YOUR_MAILBEE_LICENSE_KEY";
             MsgConvert msgConverter = null;
-            int hitCount = 0;
+            int emlCount = 0;
             int msgCount = 0;
             try
             {
-                obj = new MailManipulator();
+                objMailManipulator = new MailManipulator();
                 msgConverter = new MsgConvert();
                 if (p_mail.Attachments != null)
                 {
@@ -1214,12 +1214,12 @@ namespace HtmlWriter2
                                 Mail embededMessageItem = (Mail)att.EmbeddedMessage;
                                 string FilePath = p_strTempPath + @"\" + RemoveInvalidCharsFromFileName(att.FileName) + att.Extension;
                                 if (File.Exists(FilePath))
-                                    FilePath = p_strTempPath + @"\" + RemoveInvalidCharsFromFileName(att.FileName) + "(" + hitCount + ")" + att.Extension;
+                                    FilePath = p_strTempPath + @"\" + RemoveInvalidCharsFromFileName(att.FileName) + "(" + emlCount + ")" + att.Extension;
 
-                                obj.convertEmailItemToEml(ref embededMessageItem, FilePath, p_strTempPath);
+                                objMailManipulator.convertEmailItemToEml(ref embededMessageItem, FilePath, p_strTempPath);
 
                                 AttchList.Add(FilePath);
-                                hitCount++;
+                                emlCount++;
                             }
                             else if (att.Extension.ToLower() == ".msg")
                             {
@@ -1232,7 +1232,7 @@ namespace HtmlWriter2
                               
                                 FilePathMsg = RemoveInvalidCharsFromFilePath(FilePathMsg);
 
-                                obj.convertEmailItemToEml(ref embededMessageItem, FilePathEml, p_strTempPath);
+                                objMailManipulator.convertEmailItemToEml(ref embededMessageItem, FilePathEml, p_strTempPath);
 
                                 msgConverter.EmlToMsg(FilePathEml, FilePathMsg);
                                 AttchList.Add(FilePathMsg);
@@ -1263,7 +1263,7 @@ namespace HtmlWriter2
             finally
             {
                 //freeing up the memory for resources
-                obj = null;
+                objMailManipulator = null;
                 msgConverter = null;
             }
         }//
@@ -1633,11 +1633,11 @@ namespace HtmlWriter2
             System.Text.StringBuilder sbHtml = new System.Text.StringBuilder();
             Mail objMail = (Mail)objWriterParam.objGenericMsgItem;
             objWriterParam.AttachmentsName = new System.Collections.ArrayList();
-            MailBee.Mime.Attachment objAttachments = null;
+            MailBee.Mime.Attachment objAttachment = null;
             int AttchmentsCount;
             Chilkat.Email email = new Chilkat.Email();
             Aspose.Email.MailMessage aspose_msg = new Aspose.Email.MailMessage();
-            Aspose.Email.Mime.HeaderCollection ccode = null;
+            Aspose.Email.Mime.HeaderCollection headers = null;
             StringBuilder sbHeader = null;
             try
             {
@@ -1653,11 +1653,11 @@ namespace HtmlWriter2
 
                 dt = objMail.SentOn; //From OBJECT
 
-                string EmlPath = null, temEmlPath;
+                string EmlPath = null, EmlFolderPath;
                 if (emlFile.EndsWith(".msg", StringComparison.OrdinalIgnoreCase))
                 {
-                    temEmlPath = Path.GetDirectoryName(emlFile);
-                    EmlPath = temEmlPath + Path.DirectorySeparatorChar + Path.GetFileNameWithoutExtension(emlFile) + ".eml";
+                    EmlFolderPath = Path.GetDirectoryName(emlFile);
+                    EmlPath = EmlFolderPath + Path.DirectorySeparatorChar + Path.GetFileNameWithoutExtension(emlFile) + ".eml";
                     MailBee.Global.LicenseKey = "YOUR_MAILBEE_LICENSE_KEY";
                     MsgConvert objMsgToEml = new MailBee.Outlook.MsgConvert();
                     objMsgToEml.MsgAsUnicode = true;
@@ -1696,19 +1696,19 @@ namespace HtmlWriter2
                 Cc = _FormatHtmlTag(Cc.Replace(";", ", "));
                 iter = 0;
 
-                string Bcc1 = string.Empty;
+                string Bcc = string.Empty;
                 while ((email.GetBcc(iter) != null))
                 {
 
-                    Bcc1 = Bcc1 + " " + email.GetBcc(iter);
+                    Bcc = Bcc + " " + email.GetBcc(iter);
                     iter++;
                 }
-                Bcc1 = _FormatHtmlTag(Bcc1.Replace(";", ", "));
+                Bcc = _FormatHtmlTag(Bcc.Replace(";", ", "));
 
                 string MsgBody = email.Body;
                 if (string.IsNullOrEmpty(MsgBody) && string.IsNullOrEmpty(objMailMessage.BodyHtmlText))
                 {
-                    foreach (TextBodyPart TextBodyPart1 in objMailMessage.BodyParts) if (!string.IsNullOrEmpty(TextBodyPart1.Text)) MsgBody = TextBodyPart1.Text;
+                    foreach (TextBodyPart bodyPart in objMailMessage.BodyParts) if (!string.IsNullOrEmpty(bodyPart.Text)) MsgBody = bodyPart.Text;
                 }
                
                 if (!string.IsNullOrEmpty(objMailMessage.BodyHtmlText)) MsgBody = objMailMessage.BodyHtmlText;
@@ -1730,25 +1730,25 @@ namespace HtmlWriter2
                 sb.Append("<td><span style='max-width:700px;word-wrap:break-word;'>" + font + "<dt>" + dt.ToString() + "</dt></font></span></td>");
                 sb.Append("</tr>");
 
-                string logmsg1 = objMail.SenderName;
-                string logmsg = string.Empty;
+                string senderName = objMail.SenderName;
+                string fromAddress = string.Empty;
                 if(objMailMessage.From!=null)
                 {
-                    logmsg = objMailMessage.From.ToString();
-                    logmsg = logmsg.Replace("\"", "");
+                    fromAddress = objMailMessage.From.ToString();
+                    fromAddress = fromAddress.Replace("\"", "");
                 }
-                else if (objMail.SenderName!=null &&(logmsg!=objMail.SenderName))
+                else if (objMail.SenderName!=null &&(fromAddress!=objMail.SenderName))
                 {
-                    logmsg = objMail.SenderName;
+                    fromAddress = objMail.SenderName;
                     }
 
                 sb.Append("<tr><td style = 'vertical-align:top;'>" + font + "<b>From:</b> </font>");
-              if(logmsg!=null && logmsg.Contains("<") || logmsg.Contains(">"))
+              if(fromAddress!=null && fromAddress.Contains("<") || fromAddress.Contains(">"))
                 {
-                    sb.Append("<td><dt>" + font + _FormatHtmlTag(logmsg) + "</font></dt></td>");
+                    sb.Append("<td><dt>" + font + _FormatHtmlTag(fromAddress) + "</font></dt></td>");
                 }
                 else
-                sb.Append("<td>" + font + "<dt>" + logmsg1 + "</dt></font></td>");
+                sb.Append("<td>" + font + "<dt>" + senderName + "</dt></font></td>");
 
                 sb.Append("</tr>");
                 //To
@@ -1821,13 +1821,13 @@ namespace HtmlWriter2
                         if (!string.IsNullOrEmpty(toBind))
                             toBind = toBind.TrimEnd(new char[] { ';' });
                         sb.Append("<tr><td style = 'vertical-align:top;'>" + font + "<b>Bcc:</b> </font></td>");
-                        sb.Append("<td><span style='max-width:700px;word-wrap:break-word;'>" + font + "<dt>" + Bcc1 + "</dt></font></span></td>");
+                        sb.Append("<td><span style='max-width:700px;word-wrap:break-word;'>" + font + "<dt>" + Bcc + "</dt></font></span></td>");
                         sb.Append("</tr>");
                     }
                     else
                     {
                         sb.Append("<tr><td style = 'vertical-align:top;'>" + font + "<b>Bcc:</b> </font></td>");
-                        sb.Append("<td><span style='max-width:700px;word-wrap:break-word;'>" + font + "<dt>" + Bcc1 + "</dt></font></span></td>");
+                        sb.Append("<td><span style='max-width:700px;word-wrap:break-word;'>" + font + "<dt>" + Bcc + "</dt></font></span></td>");
                         sb.Append("</tr>");
                     }
                 }
@@ -1874,14 +1874,14 @@ namespace HtmlWriter2
                             string AttachmentFileName = null;
                             if (AttColl.Count > 0)
                                 if (AttColl.Count > i)
-                                    objAttachments = AttColl[i];
-                            string ext = System.IO.Path.GetExtension(objAttachments.Filename);
+                                    objAttachment = AttColl[i];
+                            string ext = System.IO.Path.GetExtension(objAttachment.Filename);
                            
-                            if (!string.IsNullOrEmpty(objAttachments.Filename))
-                                AttachmentFileName = objAttachments.Filename;
+                            if (!string.IsNullOrEmpty(objAttachment.Filename))
+                                AttachmentFileName = objAttachment.Filename;
                             else
                                 AttachmentFileName = "Attach";
-                            if (System.IO.Path.GetExtension(objAttachments.Filename) == null || System.IO.Path.GetExtension(objAttachments.Filename) == "")
+                            if (System.IO.Path.GetExtension(objAttachment.Filename) == null || System.IO.Path.GetExtension(objAttachment.Filename) == "")
                             {
                                 if (ext != null && AttachmentFileName != null)
                                 {
@@ -1914,7 +1914,7 @@ namespace HtmlWriter2
 
                             if (ExportType == "HTML")
                             {
-                                SaveAllAttachmentsToDestFolder(objWriterParam, out fileName, objAttachments, m_diskFullInfo);
+                                SaveAllAttachmentsToDestFolder(objWriterParam, out fileName, objAttachment, m_diskFullInfo);
                                 
                                 if (i == AttchmentsCount - 1)
                                     sbHtml.Append("<a href='" + fileName + "'><font color='blue'><u>" + Path.DirectorySeparatorChar + Path.GetFileName(fileName) + "</u></font></a>");
@@ -1925,8 +1925,8 @@ namespace HtmlWriter2
                             else
                             {
 
-                                if (objAttachments != null && (objAttachments.IsInline || objAttachments.IsFile && objAttachments.ContentType.Contains("image")))
-                                    objAttachments.Save(fileName, true);
+                                if (objAttachment != null && (objAttachment.IsInline || objAttachment.IsFile && objAttachment.ContentType.Contains("image")))
+                                    objAttachment.Save(fileName, true);
 
                                 objWriterParam.AttachmentsName.Add(fileName);
                                 //below code is used in OWS RCM for PDF
@@ -1949,12 +1949,12 @@ namespace HtmlWriter2
 
                             }
                                
-                            if (objAttachments != null && !string.IsNullOrEmpty(objAttachments.ContentID) &&
-                                objAttachments.ContentID.Length > 0)
+                            if (objAttachment != null && !string.IsNullOrEmpty(objAttachment.ContentID) &&
+                                objAttachment.ContentID.Length > 0)
                             {
-                                MsgBody = MsgBody.Replace("cid:" + objAttachments.ContentID, fileName);
+                                MsgBody = MsgBody.Replace("cid:" + objAttachment.ContentID, fileName);
                             }
-                            else if (objAttachments != null && string.Compare(objAttachments.ContentType, 0, "image/", 0, "image/" .Length, true) == 0)
+                            else if (objAttachment != null && string.Compare(objAttachment.ContentType, 0, "image/", 0, "image/" .Length, true) == 0)
                             {
                                 MsgBody += string.Format("<hr><img src=\"{0}\">", fileName);
                             }
@@ -2019,20 +2019,20 @@ namespace HtmlWriter2
                     if (!string.IsNullOrEmpty(emlFile) && File.Exists(emlFile))
                     {
                         aspose_msg = Aspose.Email.MailMessage.Load(emlFile);
-                        ccode = aspose_msg.Headers;
+                        headers = aspose_msg.Headers;
 
                         sbHeader = new StringBuilder();
                         sbHeader.Append("<html><font face=\"Courier New,Arial\" size=4><br><br><br><br>");
                         sbHeader.Append("<b>Email Header:</b> <br>");
-                        for (int i = 0; i < ccode.Count; i++)
+                        for (int i = 0; i < headers.Count; i++)
                         {
                             int cnt = 1;
-                            string[] s = ccode.AllKeys;
-                            string[] lst = ccode.GetValues(s[i]);
+                            string[] keys = headers.AllKeys;
+                            string[] values = headers.GetValues(keys[i]);
 
-                            if (s[i] == "SendTo")
+                            if (keys[i] == "SendTo")
                             {
-                                char[] chr = lst[0].ToCharArray();
+                                char[] chr = values[0].ToCharArray();
                                 System.Text.StringBuilder sb1 = new System.Text.StringBuilder();
                                 foreach (char c in chr)
                                 {
@@ -2042,11 +2042,11 @@ namespace HtmlWriter2
                                         sb1.Append("\n");
                                     }
                                 }
-                                lst[0] = sb1.ToString();
+                                values[0] = sb1.ToString();
                             }
-                            if (s[i] == "CopyTo")
+                            if (keys[i] == "CopyTo")
                             {
-                                char[] chr = lst[0].ToCharArray();
+                                char[] chr = values[0].ToCharArray();
                                 System.Text.StringBuilder sb1 = new System.Text.StringBuilder();
                                 foreach (char c in chr)
                                 {
@@ -2056,11 +2056,11 @@ namespace HtmlWriter2
                                         sb1.Append("\n");
                                     }
                                 }
-                                lst[0] = sb1.ToString();
+                                values[0] = sb1.ToString();
                             }
-                            if (s[i] == "BlindCopyTo")
+                            if (keys[i] == "BlindCopyTo")
                             {
-                                char[] chr = lst[0].ToCharArray();
+                                char[] chr = values[0].ToCharArray();
                                 System.Text.StringBuilder sb1 = new System.Text.StringBuilder();
                                 foreach (char c in chr)
                                 {
@@ -2070,9 +2070,9 @@ namespace HtmlWriter2
                                         sb1.Append("\n");
                                     }
                                 }
-                                lst[0] = sb1.ToString();
+                                values[0] = sb1.ToString();
                             }
-                            sbHeader.Append(s[i] + " : " + _FormatHtmlTag(lst[0]) + "<br>");
+                            sbHeader.Append(keys[i] + " : " + _FormatHtmlTag(values[0]) + "<br>");
                         }
 
                         sbHeader.Append("</body></html>");
@@ -2103,7 +2103,7 @@ namespace HtmlWriter2
                 objMailMessage.Dispose();
                 objMailMessage = null;
                 AttColl = null;
-                objAttachments = null;
+                objAttachment = null;
             }
             catch (IOException e)
             {
